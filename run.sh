@@ -9,7 +9,7 @@ root=$(pwd)
 site=$root/src
 run=$(mktemp -d)
 pids=""
-trap 'kill $pids 2>/dev/null || true; rm -rf "$run"' EXIT
+trap 'kill $pids 2>/dev/null; wait; rm -rf "$run"' EXIT
 
 if ! which mcs fastcgi-mono-server4 nginx mariadbd curl >/dev/null; then
   apt-get update
