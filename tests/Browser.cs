@@ -59,9 +59,12 @@ public class Browser
         return form;
     }
 
+    public static string Options(string html, string name) =>
+        Regex.Match(html, "<select name=\"" + name + "\".*?</select>", RegexOptions.Singleline).Value;
+
     public static string Selected(string html, string name)
     {
-        var options = Regex.Match(html, "<select name=\"" + name + "\".*?</select>", RegexOptions.Singleline).Value;
+        var options = Options(html, name);
         var chosen = Regex.Match(options, "<option selected=\"selected\" value=\"([^\"]*)\"");
         return chosen.Success ? chosen.Groups[1].Value : Regex.Match(options, "<option value=\"([^\"]*)\"").Groups[1].Value;
     }

@@ -35,7 +35,7 @@ public class TestTypeMasterTests
         Assert.Matches(">Urine Culture</a>\\s*</td><td>Microbiology</td>", page);
         foreach (var list in new[] { "ddltestcategory", "ddladdtestCategory", "ddledittestcategory" })
         {
-            var options = Regex.Match(page, "<select name=\"" + list + "\".*?</select>", RegexOptions.Singleline).Value;
+            var options = Browser.Options(page, list);
             Assert.Contains(">Select</option>", options);
             Assert.Contains(">Biochemistry</option>", options);
             Assert.Contains(">Microbiology</option>", options);
