@@ -124,6 +124,9 @@ public class TestTypeMasterTests
         var noCategory = await browser.Post(Browser.Master, again, ("ddladdtestCategory", "Select"), ("txtTestType", "Uncategorised Type"), ("btnSaveTestType", "Save"));
         Assert.Empty(Browser.Alerts(noCategory));
         Assert.Equal("0", Browser.Sql("SELECT COUNT(*) FROM tbTestTypeMaster WHERE TestTypeNm = 'Uncategorised Type'"));
+
+        var tooLong = await browser.Post(Browser.Master, noCategory, ("ddladdtestCategory", "2"), ("txtTestType", "Long Type"), ("txtDescription", new string('x', 501)), ("btnSaveTestType", "Save"));
+        Assert.Equal(new[] { "Record Not Saved." }, Browser.Alerts(tooLong));
     }
 
     [Fact]
@@ -146,6 +149,10 @@ public class TestTypeMasterTests
         Assert.Matches(">Edited Type</a>\\s*</td><td>Haematology</td><td>After</td><td>0</td><td>1</td>", updated);
         Assert.Equal("1\tEdited Type\tAfter\t0\t1", Browser.Sql("SELECT TestCatID, TestTypeNm, TestTypeDescription, Observation, Remark FROM tbTestTypeMaster WHERE TestTypeId = " + id));
         Assert.Equal("1", Browser.Sql("SELECT COUNT(*) FROM tbAuditTrail WHERE ActionCategory = 1 AND ActionComment = 1 AND TableName = 'tbTestTypeMaster' AND RecordId = " + id));
+
+        var reopened = await browser.Post(Browser.Master, updated, ("__EVENTTARGET", Browser.Link(Browser.Row(updated, "Edited Type"))));
+        var tooLong = await browser.Post(Browser.Master, reopened, ("txtUpdateDesc", new string('x', 501)), ("btnUpdateTestType", "Update"));
+        Assert.Equal(new[] { "Record Not Updated." }, Browser.Alerts(tooLong));
     }
 
     [Fact]
