@@ -11,7 +11,7 @@ public partial class frmLogin : System.Web.UI.Page
     /// </summary>
     protected void btnLogin_Click(object sender, EventArgs e)
     {
-        DataSet ds = new DataSet();
+        DataSet ds;
         try
         {
             dbobj.dbManager.Open();
